@@ -1,0 +1,238 @@
+// Stand-in for the Unity engine (UnityEngine), which is not on this machine. It is not Unity: only the
+// members this stage calls, and FrameLoop, a small frame loop that a host steps on simulated time in
+// place of the Unity player.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine {
+    public class Object {
+        public virtual string name { get; set; }
+    }
+
+    public class GameObject : Object {
+        internal static readonly List<GameObject> scene = new List<GameObject>();
+        readonly List<Component> components = new List<Component>();
+        public readonly Transform transform;
+        public bool activeSelf { get; private set; } = true;
+
+        public GameObject (string name) {
+            this.name = name;
+            transform = AddComponent<Transform>();
+            scene.Add(this);
+        }
+
+        public void SetActive (bool value) {
+            activeSelf = value;
+        }
+
+        bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        public T AddComponent<T> () where T : Component, new() {
+            T component = new T { gameObject = this };
+            components.Add(component);
+            FrameLoop.Add(component as MonoBehaviour);
+            return component;
+        }
+
+        public Component GetComponent (Type type) {
+            return components.Find(type.IsInstanceOfType);
+        }
+
+        public static GameObject Find (string name) {
+            return scene.Find(obj => obj.name == name && obj.activeInHierarchy);
+        }
+    }
+
+    public class Component : Object {
+        public GameObject gameObject { get; internal set; }
+        public Transform transform => gameObject.transform;
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
+
+        public Component GetComponent (Type type) {
+            return gameObject.GetComponent(type);
+        }
+    }
+
+    public class Transform : Component, IEnumerable {
+        readonly List<Transform> children = new List<Transform>();
+        public Transform parent { get; private set; }
+
+        public Transform Find (string name) {
+            return children.Find(child => child.name == name);
+        }
+
+        public void SetParent (Transform parent) {
+            this.parent?.children.Remove(this);
+            this.parent = parent;
+            parent?.children.Add(this);
+        }
+
+        public IEnumerator GetEnumerator () {
+            return children.GetEnumerator();
+        }
+    }
+
+    public class Behaviour : Component {
+        public bool enabled = true;
+    }
+
+    public class Collider : Component {
+        public bool enabled = true;
+    }
+
+    public class Animator : Behaviour {
+        public string state;
+
+        public void Play (string stateName) {
+            state = stateName;
+        }
+    }
+
+    public class MonoBehaviour : Behaviour {
+        public Coroutine StartCoroutine (IEnumerator routine) {
+            return FrameLoop.Run(routine);
+        }
+    }
+
+    public class YieldInstruction {
+    }
+
+    public class WaitForSeconds : YieldInstruction {
+        internal readonly float seconds;
+
+        public WaitForSeconds (float seconds) {
+            this.seconds = seconds;
+        }
+    }
+
+    public class Coroutine : YieldInstruction {
+        internal IEnumerator routine;
+        internal bool done;
+        internal Coroutine wait_for;
+        internal float resume_at;
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class HeaderAttribute : Attribute {
+        public HeaderAttribute (string header) {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SerializeField : Attribute {
+    }
+
+    public class TextAsset : Object {
+        public string text;
+    }
+
+    public static class Resources {
+        /// <summary>
+        /// path is relative to the Resources folder beside the program, without the file's extension.
+        /// </summary>
+        public static T Load<T> (string path) where T : Object {
+            string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
+            string[] files = Directory.GetFiles(dir, Path.GetFileName(path) + ".*");
+            return files.Length == 0 ? null : new TextAsset { name = path, text = File.ReadAllText(files[0]) } as T;
+        }
+    }
+
+    /// <summary>
+    /// In place of the Unity player. Each Step is one frame: new components' Start, then every Update,
+    /// then the coroutines whose wait is over.
+    /// </summary>
+    public static class FrameLoop {
+        static readonly List<MonoBehaviour> starting = new List<MonoBehaviour>();
+        static readonly List<MonoBehaviour> started = new List<MonoBehaviour>();
+        static readonly List<Coroutine> waiting = new List<Coroutine>();
+        public static float time { get; private set; }
+        public static bool Waiting => waiting.Count > 0;
+
+        /// <summary>
+        /// Forgets the coroutines, the components and the scene's objects, as loading a scene does.
+        /// </summary>
+        public static void Clear () {
+            time = 0;
+            starting.Clear();
+            started.Clear();
+            waiting.Clear();
+            GameObject.scene.Clear();
+            SceneManagement.SceneManager.loaded = null;
+        }
+
+        public static void Step (float seconds) {
+            time += seconds;
+            // What starts during this frame waits for the next one at least.
+            Coroutine[] due = waiting.ToArray();
+            foreach (MonoBehaviour behaviour in starting.ToArray()) {
+                starting.Remove(behaviour);
+                started.Add(behaviour);
+                if (Call(behaviour, "Start") is IEnumerator routine) {
+                    Run(routine);
+                }
+            }
+            foreach (MonoBehaviour behaviour in started.ToArray()) {
+                Call(behaviour, "Update");
+            }
+            foreach (Coroutine coroutine in due) {
+                if (coroutine.wait_for != null ? coroutine.wait_for.done : time >= coroutine.resume_at) {
+                    Resume(coroutine);
+                }
+            }
+        }
+
+        internal static void Add (MonoBehaviour behaviour) {
+            if (behaviour != null) {
+                starting.Add(behaviour);
+            }
+        }
+
+        internal static Coroutine Run (IEnumerator routine) {
+            Coroutine coroutine = new Coroutine { routine = routine };
+            Resume(coroutine);
+            return coroutine;
+        }
+
+        // Runs the routine up to its next yield, and keeps it waiting for what it yielded: null is
+        // the next frame.
+        static void Resume (Coroutine coroutine) {
+            waiting.Remove(coroutine);
+            if (!coroutine.routine.MoveNext()) {
+                coroutine.done = true;
+                return;
+            }
+            object current = coroutine.routine.Current;
+            coroutine.wait_for = current as Coroutine;
+            coroutine.resume_at = current is WaitForSeconds wait ? time + wait.seconds : time;
+            waiting.Add(coroutine);
+        }
+
+        // Unity finds Start and Update by name, whatever their access.
+        static object Call (MonoBehaviour behaviour, string method) {
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType) {
+                MethodInfo info = type.GetMethod(method, flags, null, Type.EmptyTypes, null);
+                if (info != null) {
+                    return info.Invoke(behaviour, null);
+                }
+            }
+            return null;
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement {
+    public static class SceneManager {
+        /// <summary>
+        /// The scene asked for last; there is no other scene to load here.
+        /// </summary>
+        public static string loaded { get; internal set; }
+
+        public static void LoadScene (string name) {
+            loaded = name;
+        }
+    }
+}
