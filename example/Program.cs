@@ -59,13 +59,17 @@ public static class Host {
         if (method == null || method.GetParameters().Length != words.Length - 1) {
             return false;
         }
+        // A button whose collider is off takes no tap.
+        if (Stage07Scene.colliders.TryGetValue(string.Join(" ", words), out Collider collider) && !collider.enabled) {
+            return true;
+        }
         object[] args = method.GetParameters().Select((p, i) => Convert.ChangeType(words[i + 1], p.ParameterType)).ToArray();
         method.Invoke(manager, args);
         Settle();
         return true;
     }
 
-    static void Settle () {
+    public static void Settle () {
         do {
             FrameLoop.Step(frame);
         } while (FrameLoop.Waiting);

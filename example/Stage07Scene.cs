@@ -29,10 +29,14 @@ public static class Stage07Scene {
         return Obj(name, active).AddComponent<T>();
     }
 
-    // A tween with a collider, for the objects that Manager07 turns untappable.
-    static T Tappable<T> (string name) where T : Component, new() {
+    /// <summary>
+    /// The colliders of the buttons that Manager07 turns off, by the tap that they deliver.
+    /// </summary>
+    public static readonly Dictionary<string, Collider> colliders = new Dictionary<string, Collider>();
+
+    static T Tappable<T> (string name, string tap) where T : Component, new() {
         T component = Add<T>(name);
-        component.gameObject.AddComponent<Collider>();
+        colliders[tap] = component.gameObject.AddComponent<Collider>();
         return component;
     }
 
@@ -46,6 +50,7 @@ public static class Stage07Scene {
 
     public static Manager07 Load () {
         objects.Clear();
+        colliders.Clear();
         GameObject root = Obj("upscreen");
         foreach (string name in upscreens) {
             Obj(name, false, root);
@@ -94,8 +99,8 @@ public static class Stage07Scene {
             monitor6offback = Obj("Monitor6OffBack", false), monitor8offback = Obj("Monitor8OffBack", false),
             panelred = Obj("PanelRed"), panelgreen = Obj("PanelGreen", false),
             monitor = monitor,
-            screws = Many("Screw", 4, name => Tappable<TweenAlpha>(name)),
-            tabledoc = Tappable<TweenPosition>("TableDoc"),
+            screws = Many("Screw", 4, name => Tappable<TweenAlpha>(name, "OnSt07CancelScrew " + name[^1])),
+            tabledoc = Tappable<TweenPosition>("TableDoc", "OnSt07TableDoc"),
             phonelight = Add<Animator>("PhoneLight"), phonelightup = Add<Animator>("PhoneLightUp"),
         });
         Serialize(manager, "st07col", new Manager07.St07ColObj { panelcol = Obj("PanelCol") });
