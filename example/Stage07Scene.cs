@@ -12,11 +12,6 @@ public static class Stage07Scene {
     /// </summary>
     public static readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
 
-    public static readonly string[] upscreens = {
-        "Up_Text", "Up_Phone", "UP_Scr10_Table", "item_Scissosrs", "item_Envelope", "Up_Manual_Driver",
-        "UP_Scr09_Panel", "UPUP_Scr09_Monitor",
-    };
-
     static GameObject Obj (string name, bool active = true, GameObject parent = null) {
         GameObject obj = new GameObject(name);
         obj.SetActive(active);
@@ -52,6 +47,10 @@ public static class Stage07Scene {
         objects.Clear();
         colliders.Clear();
         GameObject root = Obj("upscreen");
+        string[] upscreens = {
+            "Up_Text", "Up_Phone", "UP_Scr10_Table", "item_Scissosrs", "item_Envelope", "Up_Manual_Driver",
+            "UP_Scr09_Panel", "UPUP_Scr09_Monitor",
+        };
         foreach (string name in upscreens) {
             Obj(name, false, root);
         }

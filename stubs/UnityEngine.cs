@@ -115,13 +115,11 @@ namespace UnityEngine {
         internal float resume_at;
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute {
         public HeaderAttribute (string header) {
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute {
     }
 
@@ -130,20 +128,16 @@ namespace UnityEngine {
     }
 
     public static class Resources {
-        /// <summary>
-        /// path is relative to the Resources folder beside the program, without the file's extension.
-        /// </summary>
+        // path is relative to the Resources folder beside the program, without the file's extension.
         public static T Load<T> (string path) where T : Object {
             string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
             string[] files = Directory.GetFiles(dir, Path.GetFileName(path) + ".*");
-            return files.Length == 0 ? null : new TextAsset { name = path, text = File.ReadAllText(files[0]) } as T;
+            return files.Length == 0 ? null : new TextAsset { text = File.ReadAllText(files[0]) } as T;
         }
     }
 
-    /// <summary>
-    /// In place of the Unity player. Each Step is one frame: new components' Start, then every Update,
-    /// then the coroutines whose wait is over.
-    /// </summary>
+    // In place of the Unity player. Each Step is one frame: new components' Start, then every Update,
+    // then the coroutines whose wait is over.
     public static class FrameLoop {
         static readonly List<MonoBehaviour> starting = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> started = new List<MonoBehaviour>();
@@ -151,9 +145,7 @@ namespace UnityEngine {
         public static float time { get; private set; }
         public static bool Waiting => waiting.Count > 0;
 
-        /// <summary>
-        /// Forgets the coroutines, the components and the scene's objects, as loading a scene does.
-        /// </summary>
+        // Forgets the coroutines, the components and the scene's objects, as loading a scene does.
         public static void Clear () {
             time = 0;
             starting.Clear();
@@ -226,9 +218,7 @@ namespace UnityEngine {
 
 namespace UnityEngine.SceneManagement {
     public static class SceneManager {
-        /// <summary>
-        /// The scene asked for last; there is no other scene to load here.
-        /// </summary>
+        // The scene asked for last; there is no other scene to load here.
         public static string loaded { get; internal set; }
 
         public static void LoadScene (string name) {
