@@ -65,8 +65,9 @@ public class Stage07Tests {
         Says(Start, 2);
         Assert.InRange(FrameLoop.time - before, 1f, 1.1f);
         Tap(Back);
-        Shows("UP_Scr10_Table", "-ActionBtn");
+        Shows("UP_Scr10_Table", "-Up_Text", "-ActionBtn");
         Tap("OnSt07TablePhone", "OnSt07UpTablePhone", Back);
+        Shows("Up_Text", "-Up_Phone");
         Says(Start, 11);
         Tap(Back);
         Assert.Equal("stop buzzer_02", AudioController.log.Last());
@@ -77,7 +78,7 @@ public class Stage07Tests {
     public void PhoneAnswersOnlyWhileRinging () {
         Tap("OnSt07UpTablePhone", Back, Back, "OnSt07TablePhone");
         Assert.Equal(0, Played("take"));
-        Shows("Up_Phone", "-TablePhone");
+        Shows("Up_Phone", "-UP_Scr10_Table", "-TablePhone", "-UpPhone");
         Tap("OnSt07UpTablePhone");
         Assert.Equal(new[] { "stop incoming", "play take" }, AudioController.log.Skip(2));
         foreach (string light in new[] { "PhoneLight", "PhoneLightUp" }) {
@@ -100,22 +101,25 @@ public class Stage07Tests {
     [Fact]
     public void ScissorsSelectedCutTheEnvelopeString () {
         Tap("OnSt07ItemScissor");
-        Shows("item_Scissosrs", "-Scissors");
+        Shows("item_Scissosrs", "-Scissors", "-UpScissors");
         Says(Got, 0);
         Tap("OnSt07ItemEnvelope");
-        Shows("item_Envelope");
+        Shows("item_Envelope", "-UpEnvelope");
         Says(Got, 2);
         Assert.Equal(new[] { "item_Scissosrs", "item_Envelope" }, manager.item.item_state);
         Tap("OnSt07ItemEnvelopeUp");
         Shows("EnvelopeString");
         Tap("ItemSelect item_Scissosrs", "OnSt07ItemEnvelopeUp");
         Shows("-EnvelopeString");
+        Assert.Equal(1, Played("scissors"));
         Assert.Equal(new[] { "item_Envelope" }, manager.item.item_state);
         Says(Lines, 0);
         Tap("OnSt07ItemEnvelopeUp");
         Assert.Equal(new[] { "item_Manual", "item_St07_Driver" }, manager.item.item_state);
-        Shows("Up_Manual_Driver");
+        Shows("Up_Manual_Driver", "-item_Envelope");
         Says(Got, 4);
+        Tap("OnManual");
+        Assert.Equal(1, Played("paper"));
     }
 
     [Fact]
@@ -137,6 +141,8 @@ public class Stage07Tests {
         Shows("CancelLid");
         Tap("OnSt07CancelScrew 3");
         Assert.Equal(new[] { "item_Manual" }, manager.item.item_state);
+        Assert.Equal(4, Played("driver"));
+        Assert.Equal("forward", Tween("Screw3"));
         Tap("OnSt07CancelLid");
         Shows("-CancelLid");
         Assert.Equal(1, Played("iron_lid"));
@@ -146,13 +152,15 @@ public class Stage07Tests {
     public void PanelAndMonitorsFollowTheirSwitches () {
         Tap("OnSt07Panel");
         Says(Lines, 4);
-        Tap("CancelInputAfter", "OnSt07Panel", "OnSt07MonitorUp 5");
+        Tap("CancelInputAfter");
+        Says(Lines, 6);
+        Tap("OnSt07Panel", "OnSt07MonitorUp 5");
         Shows("UP_Scr09_Panel", "UPUP_Scr09_Monitor", "-Monitor", "Monitor6Off");
         Tap("OnSt07MonitorUp 7");
         Shows("-Monitor", "Monitor8Off");
         Tap("OnSt07PanelMonitor6", "OnSt07PanelMonitor6", "OnSt07PanelMonitor8", "OnSt07PanelMonitor8", "OnSt07MonitorUp 5");
         Assert.Equal(2, Played("tenkey_02"));
-        Shows("Monitor", "Monitor6Btn", "Monitor6OffBack", "Monitor8Btn", "Monitor8BtnUp", "Monitor8OffBack");
+        Shows("Monitor", "-Monitor6Off", "-Monitor8Off", "Monitor6Btn", "Monitor6OffBack", "Monitor8Btn", "Monitor8BtnUp", "Monitor8OffBack");
         Tap("OnSt07MonitorUp 7");
         Shows("Monitor");
         Tap("OnSt07MonitorUp 2");
@@ -164,6 +172,7 @@ public class Stage07Tests {
         Opening();
         Tap("CancelInputAfter", Back);
         Shows("CancelGreen", "-CancelRed");
+        Assert.Equal(1, Played("clear_green"));
         Says(Lines, 8);
         int[] rows = { 11, 21, 38 };
         for (int i = 0; i < 3; i++) {
@@ -174,9 +183,11 @@ public class Stage07Tests {
             Says(Lines, rows[i]);
         }
         Assert.Equal("forward", Tween("SceneBack"));
+        Assert.Equal(1, Played("scene"));
         Tap(Back);
         Assert.Equal(new[] { "reverse", "reverse" }, new[] { Tween("Scene2"), Tween("SceneBack") });
         Assert.Equal("gameplay", AudioController.music);
+        Assert.Equal("stop scene", AudioController.log.Last());
         Says(Lines, 45);
         Shows("UpBlocker");
         Tap(Back);
@@ -197,6 +208,9 @@ public class Stage07Tests {
         Shows("05", "-07");
         Host.Settle();
         Shows("Scr05Green", "-Scr05Red", "Scr07Green", "-Scr07Red", "07", "-05");
+        Assert.Equal(3, Played("clear_green"));
+        Assert.Equal("forward", Tween("Scr07Black"));
+        Assert.Null(AudioController.music);
         Says("ステージ07終了", 0);
         Assert.Null(SceneManager.loaded);
         Tap(Back);
@@ -208,12 +222,14 @@ public class Stage07Tests {
         float before = FrameLoop.time;
         Tap("TextPopUpController 0");
         Assert.InRange(FrameLoop.time - before, 1f, 1.1f);
-        Shows("AllBlocker", "PopUp0");
+        Shows("AllBlocker", "PopUp0", "PopUpBtn");
+        Assert.Equal("forward", Tween("PopupFrame"));
         Tap("PopUpBackBtn", "PopUpBackBtn");
         Shows("-PopUp1", "PopUp2");
         Tap("PopUpBackBtn");
         Shows("-PopUp2", "-PopUpBtn", "-AllBlocker", "-UpBlocker");
         Assert.Equal("reverse", Tween("PopupFrame"));
+        Assert.Equal(3, Played("paper"));
         Tap("TextPopUpController 0");
         Shows("PopUp0");
     }
