@@ -140,7 +140,8 @@ namespace UnityEngine {
     // then the coroutines whose wait is over.
     public static class FrameLoop {
         static readonly List<MonoBehaviour> starting = new List<MonoBehaviour>();
-        static readonly List<MonoBehaviour> started = new List<MonoBehaviour>();
+        // Each started component's Update, found once.
+        static readonly List<Action> updates = new List<Action>();
         static readonly List<Coroutine> waiting = new List<Coroutine>();
         public static float time { get; private set; }
         public static bool Waiting => waiting.Count > 0;
@@ -149,7 +150,7 @@ namespace UnityEngine {
         public static void Clear () {
             time = 0;
             starting.Clear();
-            started.Clear();
+            updates.Clear();
             waiting.Clear();
             GameObject.scene.Clear();
             SceneManagement.SceneManager.loaded = null;
@@ -161,13 +162,16 @@ namespace UnityEngine {
             Coroutine[] due = waiting.ToArray();
             foreach (MonoBehaviour behaviour in starting.ToArray()) {
                 starting.Remove(behaviour);
-                started.Add(behaviour);
-                if (Call(behaviour, "Start") is IEnumerator routine) {
+                MethodInfo update = Find(behaviour, "Update");
+                if (update != null) {
+                    updates.Add(() => update.Invoke(behaviour, null));
+                }
+                if (Find(behaviour, "Start")?.Invoke(behaviour, null) is IEnumerator routine) {
                     Run(routine);
                 }
             }
-            foreach (MonoBehaviour behaviour in started.ToArray()) {
-                Call(behaviour, "Update");
+            foreach (Action update in updates.ToArray()) {
+                update();
             }
             foreach (Coroutine coroutine in due) {
                 if (coroutine.wait_for != null ? coroutine.wait_for.done : time >= coroutine.resume_at) {
@@ -203,12 +207,12 @@ namespace UnityEngine {
         }
 
         // Unity finds Start and Update by name, whatever their access.
-        static object Call (MonoBehaviour behaviour, string method) {
+        static MethodInfo Find (MonoBehaviour behaviour, string method) {
             BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType) {
                 MethodInfo info = type.GetMethod(method, flags, null, Type.EmptyTypes, null);
                 if (info != null) {
-                    return info.Invoke(behaviour, null);
+                    return info;
                 }
             }
             return null;
