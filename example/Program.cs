@@ -106,13 +106,13 @@ public static class Host {
         foreach (KeyValuePair<string, GameObject> pair in Stage07Scene.objects) {
             GameObject obj = pair.Value;
             string state = obj.activeSelf ? "on" : "off";
-            if (obj.GetComponent(typeof(Collider)) is Collider collider && !collider.enabled) {
+            if (obj.GetComponent<Collider>() is Collider collider && !collider.enabled) {
                 state += ", untappable";
             }
-            if (obj.GetComponent(typeof(UITweener)) is UITweener tween && tween.direction != null) {
+            if (obj.GetComponent<UITweener>() is UITweener tween && tween.direction != null) {
                 state += ", tween " + tween.direction;
             }
-            if (obj.GetComponent(typeof(Animator)) is Animator animator && animator.state != null) {
+            if (obj.GetComponent<Animator>() is Animator animator && animator.state != null) {
                 state += ", animation " + animator.state;
             }
             if (shown.TryGetValue(pair.Key, out string before) && before != state) {

@@ -344,7 +344,7 @@ public class Manager07 : GameManager {
             st07.docbefore.SetActive(false);
             st07.docafter.SetActive(true);
             st07up.tabledoc.PlayForward();
-            ((Collider)st07up.tabledoc.GetComponent(typeof(Collider))).enabled = false;
+            st07up.tabledoc.GetComponent<Collider>().enabled = false;
         }
     }
 
@@ -409,7 +409,7 @@ public class Manager07 : GameManager {
             AudioController.Play("driver");
             // The collider is turned off so each screw counts once toward screwcnt.
             st07up.screws[num].PlayForward();
-            ((Collider)st07up.screws[num].GetComponent(typeof(Collider))).enabled = false;
+            st07up.screws[num].GetComponent<Collider>().enabled = false;
             screwcnt++;
             // The driver is used up when the fourth screw is removed.
             if (screwcnt == 4) {

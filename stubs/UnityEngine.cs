@@ -37,8 +37,8 @@ namespace UnityEngine {
             return component;
         }
 
-        public Component GetComponent (Type type) {
-            return components.Find(type.IsInstanceOfType);
+        public T GetComponent<T> () where T : Component {
+            return components.Find(component => component is T) as T;
         }
 
         public static GameObject Find (string name) {
@@ -51,8 +51,8 @@ namespace UnityEngine {
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
-        public Component GetComponent (Type type) {
-            return gameObject.GetComponent(type);
+        public T GetComponent<T> () where T : Component {
+            return gameObject.GetComponent<T>();
         }
     }
 

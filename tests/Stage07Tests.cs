@@ -31,7 +31,7 @@ public class Stage07Tests {
     }
 
     static string Tween (string name) {
-        return ((UITweener)Stage07Scene.objects[name].GetComponent(typeof(UITweener))).direction;
+        return Stage07Scene.objects[name].GetComponent<UITweener>().direction;
     }
 
     static int Played (string sound) {
@@ -82,7 +82,7 @@ public class Stage07Tests {
         Tap("OnSt07UpTablePhone");
         Assert.Equal(new[] { "stop incoming", "play take" }, AudioController.log.Skip(2));
         foreach (string light in new[] { "PhoneLight", "PhoneLightUp" }) {
-            Assert.Equal("wait", ((Animator)Stage07Scene.objects[light].GetComponent(typeof(Animator))).state);
+            Assert.Equal("wait", Stage07Scene.objects[light].GetComponent<Animator>().state);
         }
         Says(Start, 4);
         Shows("ActionBtn");
